@@ -67,8 +67,9 @@ namespace GarroTra.Android
 					routeFr.CurrentRoute = stageWanted;
 					//Switch Views to chosen route
 					activity.SwitchContent (routeFr, "The Routes");
-					//Highlight the option that has been chosen in the left menu.
-					activity.menuFragment.prevPosition = 2;
+					//Highlight the option that has been chosen in the left menu: The Routes is row 3,
+					//after the header.
+					activity.menuFragment.prevPosition = 3;
 				}
 				// Every link is consumed, so the home page never navigates away.
 				return true;

@@ -104,6 +104,15 @@ namespace GarroTra.Android
 
 		}
 
+		/// <summary>
+		/// Saves the shown page under "_content", where OnCreate reads it back.
+		/// </summary>
+		protected override void OnSaveInstanceState (Bundle outState)
+		{
+			base.OnSaveInstanceState (outState);
+			SupportFragmentManager.PutFragment (outState, "_content", content);
+		}
+
         #endregion
 
 		#region Helper methods

@@ -1,5 +1,4 @@
 using System;
-using Android.Animation;
 using Android.OS;
 using Android.Content;
 using Android.Content.PM;
@@ -10,8 +9,6 @@ using Android.Webkit;
 using Android.Widget;
 using Android.Util;
 using Android.App;
-using Android.Views.InputMethods;
-using Android.Gms.Common;
 
 namespace GarroTra.Android{
     public class MenuLinearLayout : LinearLayout {

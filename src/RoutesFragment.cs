@@ -10,7 +10,6 @@ using Android.Support.V4.App;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Android.Views.Animations;
 using Newtonsoft.Json.Serialization;
 
 namespace GarroTra.Android

@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Widget;
 using Android.Views;
 
-using Android.Media;
 using Android.Net;
 
 namespace GarroTra.Android
