@@ -215,7 +215,7 @@ namespace Android.Webkit
 			links = Regex.Matches(page.ReadToEnd(), "href=\"([^\"]*)\"").Select(m => new System.Uri(new System.Uri(url), m.Groups[1].Value).ToString()).ToList();
 		}
 		internal void Tap(int n) { if (client?.ShouldOverrideUrlLoading(this, links[n]) != true) LoadUrl(links[n]); }
-		internal override string Describe() => $"page {url}" + string.Concat(links.Select((l, i) => $"\nlink {i} {l}"));
+		internal override string Describe() => Join($"page {url}", base.Describe()) + string.Concat(links.Select((l, i) => $"\nlink {i} {l}"));
 	}
 }
 namespace Android.Graphics
