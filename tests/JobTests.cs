@@ -16,11 +16,19 @@ namespace GarroTra.Tests
 	{
 		readonly Device phone = new(typeof(Resource).Assembly);
 
+		string Until(Func<string, bool> done)
+		{
+			var screen = phone.Run("wait 50");
+			for (var i = 0; i < 100 && !done(screen); i++) screen = phone.Run("wait 50");
+			return screen;
+		}
+
 		string Home()
 		{
+			var before = TourDeYorkshipViewModel.Instance.Routes;
 			phone.Launch();
-			for (var i = 0; i < 100 && !phone.Run("wait 50").StartsWith("WelcomeActivity"); i++) { }
-			phone.Run("wait 300");
+			Until(s => s.StartsWith("WelcomeActivity"));
+			Until(s => TourDeYorkshipViewModel.Instance.Routes != before);
 			return phone.Run("tap openButton");
 		}
 
@@ -28,13 +36,6 @@ namespace GarroTra.Tests
 		{
 			phone.Run("tap ActionBar_HomeView");
 			return phone.Run($"item list {row}");
-		}
-
-		string Loaded()
-		{
-			var screen = phone.Run("wait 50");
-			for (var i = 0; i < 100 && screen.Contains("progress"); i++) screen = phone.Run("wait 50");
-			return screen;
 		}
 
 		static TcpListener Feed()
@@ -50,7 +51,7 @@ namespace GarroTra.Tests
 		public void J1_SplashShowsItsPictureThenWelcomeAndLeavesNoHistory()
 		{
 			Assert.Contains("splash_image splashImage.png 1/2", phone.Launch());
-			Assert.StartsWith("WelcomeActivity", phone.Run("wait 1300"));
+			Assert.StartsWith("WelcomeActivity", Until(s => s.StartsWith("WelcomeActivity")));
 			Assert.Equal("no activity\n", phone.Run("back"));
 		}
 
@@ -59,9 +60,10 @@ namespace GarroTra.Tests
 		{
 			var before = TourDeYorkshipViewModel.Instance.Routes;
 			phone.Launch();
-			var welcome = phone.Run("wait 1300");
+			var welcome = Until(s => s.StartsWith("WelcomeActivity"));
 			Assert.Contains("welcomeBrowser page file:///android_asset/Templates/welcome.html", welcome);
 			Assert.Contains("openButton \"Open the guide\"", welcome);
+			Until(s => TourDeYorkshipViewModel.Instance.Routes != before);
 			var routes = TourDeYorkshipViewModel.Instance.Routes;
 			Assert.NotSame(before, routes);
 			Assert.Equal(new[] { "Stage 1", "Stage 2", "Stage 3", "Women's Race", "2015 Stage 1" }, routes.Keys);
@@ -285,7 +287,7 @@ namespace GarroTra.Tests
 			var feed = Feed();
 			Home();
 			Assert.Contains("ProgressBar progress", Menu(4));
-			var news = Loaded();
+			var news = Until(s => !s.Contains("progress"));
 			Assert.DoesNotContain("progress", news);
 			Assert.Contains("list_news\n      \"Route announced\"\n      \"Fan zone\"", news);
 			Assert.Contains("webViewCustom page https://www.example.org/route", phone.Run("item list_news 0"));
@@ -298,12 +300,12 @@ namespace GarroTra.Tests
 			var feed = Feed();
 			Home();
 			Menu(4);
-			Loaded();
+			Until(s => !s.Contains("progress"));
 			Assert.StartsWith("MainActivity", phone.Run("item list_news 1"));
 			feed.Stop();
 			Menu(1);
 			Menu(4);
-			var news = Loaded();
+			var news = Until(s => !s.Contains("progress"));
 			Assert.DoesNotContain("progress", news);
 			Assert.Contains("list_news\n", news);
 			Assert.DoesNotContain("Route announced", news);
