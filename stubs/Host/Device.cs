@@ -31,7 +31,7 @@ namespace Stubs
 			Application.Context = new Context { Device = this };
 		}
 
-		public Activity Top => stack.LastOrDefault();
+		Activity Top => stack.LastOrDefault();
 
 		public string Launch()
 		{
@@ -60,7 +60,7 @@ namespace Stubs
 			return Screen();
 		}
 
-		public string Screen()
+		string Screen()
 		{
 			if (Top == null) return "no activity\n";
 			var s = new StringBuilder(View.Join(Top.GetType().Name, Top.Title) + "\n");

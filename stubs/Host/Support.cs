@@ -89,15 +89,13 @@ namespace Android.Support.V4.App
 }
 namespace SlidingMenuSharp
 {
-	public enum TouchMode { Margin, Fullscreen, None }
+	public enum TouchMode { Margin }
 	public class SlidingMenu(Context context)
 	{
 		internal bool IsMenuShowing;
-		internal int ShadowWidth, BehindOffset;
-		internal string ShadowDrawable;
-		public int ShadowWidthRes { set => ShadowWidth = context.Resources.DimensionPixelSize(value); }
-		public int BehindOffsetRes { set => BehindOffset = context.Resources.DimensionPixelSize(value); }
-		public int ShadowDrawableRes { set => ShadowDrawable = context.Resources.Drawable(value); }
+		public int ShadowWidthRes { set => context.Resources.DimensionPixelSize(value); }
+		public int BehindOffsetRes { set => context.Resources.DimensionPixelSize(value); }
+		public int ShadowDrawableRes { set => context.Resources.Drawable(value); }
 		public float FadeDegree { get; set; }
 		public TouchMode TouchModeAbove { get; set; }
 		public int TouchmodeMarginThreshold { get; set; }

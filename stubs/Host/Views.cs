@@ -20,7 +20,7 @@ namespace Android.Views
 	public enum GravityFlags { Center = 17 }
 	public enum ScrollbarStyles { OutsideOverlay = 33554432 }
 	[Flags] public enum WindowManagerFlags { TranslucentStatus = 67108864 }
-	public class Window { internal WindowManagerFlags Flags; public void AddFlags(WindowManagerFlags flags) => Flags |= flags; }
+	public class Window { public void AddFlags(WindowManagerFlags flags) { } }
 	public class Display(DisplayMetrics metrics) { public void GetSize(Point outSize) { outSize.X = metrics.WidthPixels; outSize.Y = metrics.HeightPixels; } }
 	public class WindowManager(DisplayMetrics metrics) { public Display DefaultDisplay => new(metrics); }
 
