@@ -101,8 +101,8 @@ namespace GarroTra.Android
 			Feeds = GetNews ("http://feed.example/news/json");
 
 			// Views may be touched only on the UI thread; Activity is null if the fragment was
-			// detached before the load ended.
-			Activity.RunOnUiThread (() => {
+			// detached before the load ended, and then the list is left as it is.
+			Activity?.RunOnUiThread (() => {
 				progress.Visibility = ViewStates.Gone;
 				// Each row shows the Feed's ToString text.
 				list.Adapter = new ArrayAdapter<Feed> (view.Context, Resource.Layout.ListViewItemNews, Feeds.ToArray ());
@@ -139,10 +139,9 @@ namespace GarroTra.Android
 						}
 						else {
 							var serializedObject = JsonConvert.SerializeObject(content);
-							// Backslashes are stripped from the raw body before parsing, so feeds
-							// with escaped characters may not parse; the serialized value above is
-							// overwritten.
-							serializedObject = content.Replace(@"\", string.Empty);
+							// The raw body is parsed as it is, escaped characters included; the
+							// serialized value above is overwritten.
+							serializedObject = content;
 							feeds = JsonConvert.DeserializeObject<List<Feed>>(serializedObject);
 
 						}

@@ -141,7 +141,7 @@ namespace GarroTra.Android
 
 			// Picking the entry already shown only closes the list, without redrawing.
 			if (currentRoute != e.Position) {
-				currentRoute = e.Position;
+				CurrentRoute = currentRoute = e.Position;
 				StartDrawRoute ();
 			}
 		}
@@ -313,7 +313,7 @@ namespace GarroTra.Android
 		public void OnCheckedChanged (RadioGroup group, int checkedId)
 		{			
 			// Only an entry with more than one variant switches the route. A segment beyond the
-			// list's count yields null, and then nothing is drawn.
+			// list's count yields null, and then the route shown stays as it is.
 			List<Route> RouteAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (currentRoute);
 
 			int position = 0;
@@ -327,9 +327,10 @@ namespace GarroTra.Android
 					position = 2;
 				}	
 
-				route = RouteAtPosition.ElementAtOrDefault (position);					
+				Route segmentRoute = RouteAtPosition.ElementAtOrDefault (position);					
 
-				if (route != null) {					
+				if (segmentRoute != null) {					
+					route = segmentRoute;
 					DrawRoute (route);
 				}
 			}

@@ -12,6 +12,8 @@ namespace GarroTra.Android
 	[Activity(Label = "GarroTra", MainLauncher = true, NoHistory = true, Theme = "@style/CycleSplashTheme", ScreenOrientation = ScreenOrientation.Portrait)]			
 	public class SplashScreen : Activity
 	{
+		System.Timers.Timer timer;
+
 		protected override void OnCreate(Bundle savedInstanceState)
 		{
 			base.OnCreate(savedInstanceState);
@@ -30,11 +32,18 @@ namespace GarroTra.Android
 
 			// Opens the welcome screen once after one second, since AutoReset is false. Elapsed
 			// runs on a thread-pool thread, not the UI thread.
-			System.Timers.Timer timer = new System.Timers.Timer();
+			timer = new System.Timers.Timer();
 			timer.Interval = 1000; 
 			timer.AutoReset = false; 
 			timer.Elapsed += OpenWelcome;
 			timer.Start();
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			// Leaving the splash before the second is up stops the welcome screen from opening.
+			timer.Stop();
 		}
 
 		private void OpenWelcome(object sender, ElapsedEventArgs e)

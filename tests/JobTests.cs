@@ -41,7 +41,7 @@ namespace GarroTra.Tests
 		static TcpListener Feed()
 		{
 			var file = Path.GetTempFileName();
-			File.WriteAllText(file, "[{\"title\":\"Route announced\",\"url\":\"https://www.example.org/route\"},{\"title\":\"Fan zone\",\"url\":\"mailto:fans@example.org\"}]");
+			File.WriteAllText(file, "[{\"title\":\"The \\\"Grand\\\" start\",\"url\":\"https://www.example.org/route\"},{\"title\":\"Fan zone\",\"url\":\"mailto:fans@example.org\"}]");
 			var feed = NewsFeed.FeedServer.Start(0, file);
 			WebRequest.DefaultWebProxy = new WebProxy("http://" + feed.LocalEndpoint);
 			return feed;
@@ -67,7 +67,7 @@ namespace GarroTra.Tests
 			var routes = TourDeYorkshipViewModel.Instance.Routes;
 			Assert.NotSame(before, routes);
 			Assert.Equal(new[] { "Stage 1", "Stage 2", "Stage 3", "Women's Race", "2015 Stage 1" }, routes.Keys);
-			Assert.Equal(new[] { 1, 3, 1, 1, 1 }, routes.Values.Select(r => r.Count));
+			Assert.Equal(new[] { 1, 3, 1, 2, 1 }, routes.Values.Select(r => r.Count));
 			var main = phone.Run("tap openButton");
 			Assert.StartsWith("MainActivity", main);
 			Assert.Contains("ActionBarCustom_Title \"Home\"", main);
@@ -203,6 +203,11 @@ namespace GarroTra.Tests
 			phone.Run("tap drop_down");
 			Assert.Contains("C \"C\" checked", phone.Run("item routes_list 1"));
 			phone.Run("tap drop_down");
+			phone.Run("item routes_list 3");
+			phone.Run("tap C");
+			Assert.Contains("Pins/Womens/html/pin4_2.html", phone.Run("marker 1"));
+			phone.Run("back");
+			phone.Run("tap drop_down");
 			var single = phone.Run("item routes_list 0");
 			Assert.DoesNotContain("segment_control_layout", single);
 			Assert.Contains("stage_text", single);
@@ -289,7 +294,7 @@ namespace GarroTra.Tests
 			Assert.Contains("ProgressBar progress", Menu(4));
 			var news = Until(s => !s.Contains("progress"));
 			Assert.DoesNotContain("progress", news);
-			Assert.Contains("list_news\n      \"Route announced\"\n      \"Fan zone\"", news);
+			Assert.Contains("list_news\n      \"The \"Grand\" start\"\n      \"Fan zone\"", news);
 			Assert.Contains("webViewCustom page https://www.example.org/route", phone.Run("item list_news 0"));
 			feed.Stop();
 		}
@@ -308,7 +313,7 @@ namespace GarroTra.Tests
 			var news = Until(s => !s.Contains("progress"));
 			Assert.DoesNotContain("progress", news);
 			Assert.Contains("list_news\n", news);
-			Assert.DoesNotContain("Route announced", news);
+			Assert.DoesNotContain("Grand", news);
 		}
 
 		[Fact]

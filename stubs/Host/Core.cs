@@ -112,6 +112,7 @@ namespace Android.App
 		public WindowManager WindowManager => new(Resources.DisplayMetrics);
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		protected virtual void OnSaveInstanceState(Bundle outState) { }
+		protected virtual void OnDestroy() { }
 		public virtual void OnBackPressed() => Finish();
 		public void SetContentView(int layoutResID) => Content = LayoutInflater.Inflate(layoutResID, null);
 		public void SetTitle(int titleId) => Title = Resources.GetString(titleId);
@@ -125,6 +126,6 @@ namespace Android.App
 		internal void Save(Bundle state) => OnSaveInstanceState(state);
 		internal virtual void Resume() => Resumed = true;
 		internal virtual void Pause() => Resumed = false;
-		internal virtual void Destroy() => Finished = true;
+		internal virtual void Destroy() { Finished = true; OnDestroy(); }
 	}
 }
