@@ -16,7 +16,7 @@ using Android.Widget;
 
 namespace Android.Views
 {
-	public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+	public enum ViewStates { Visible = 0, Gone = 8 }
 	public enum GravityFlags { Center = 17 }
 	public enum ScrollbarStyles { OutsideOverlay = 33554432 }
 	[Flags] public enum WindowManagerFlags { TranslucentStatus = 67108864 }
