@@ -39,11 +39,7 @@ namespace GarroTra.Android
 
 		#region Constructor
 
-		/// <summary>
-		/// The base class receives a raw resource id; keep it in step with the generated Resource
-		/// values if layouts change.
-		/// </summary>
-		public MainActivity() : base (2131165245)
+		public MainActivity() : base (Resource.String.home_title)
 		{
 		}
 
@@ -62,7 +58,7 @@ namespace GarroTra.Android
 
 			#region ActionBar STUB
 			ActionBar.DisplayOptions = ActionBarDisplayOptions.ShowCustom;
-			ActionBar.SetCustomView(2130903064);
+			ActionBar.SetCustomView(Resource.Layout.ActionBarCustomView);
 			ActionBar.SetDisplayHomeAsUpEnabled(false);
 			ActionBar.SetDisplayShowHomeEnabled(false);
 			ActionBar.SetDisplayShowTitleEnabled(false);
@@ -70,7 +66,7 @@ namespace GarroTra.Android
 			View titleVw = ActionBar.CustomView.FindViewById(Resource.Id.ActionBar_HomeView);
 			titleVw.Click += new EventHandler (TitleClick);
 
-			headerTitle = ActionBar.CustomView.FindViewById<TextView>(2131492956);
+			headerTitle = ActionBar.CustomView.FindViewById<TextView>(Resource.Id.ActionBarCustom_Title);
 			#endregion
 
 			//Retrieving for orientation changing.
