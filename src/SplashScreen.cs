@@ -20,7 +20,7 @@ namespace GarroTra.Android
 
 			SetContentView (Resource.Layout.Splash_Layout);
 
-			if ((int)Build.VERSION.SdkInt >= 19) {
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat) {
 				Helpers.SetTransparencyStatusBar(this);
 			}
 

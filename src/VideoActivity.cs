@@ -25,7 +25,7 @@ namespace GarroTra.Android
 		{
 			base.OnCreate(savedInstanceState);
 
-			if ((int) Build.VERSION.SdkInt >= 19)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 			{
 				Helpers.SetTransparencyStatusBar (this);
 			}

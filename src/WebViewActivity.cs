@@ -18,7 +18,7 @@ namespace GarroTra.Android
 		{
 			base.OnCreate(bundle);
 
-			if ((int) Build.VERSION.SdkInt >= 19)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
 			{
 				Helpers.SetTransparencyStatusBar (this);
 			}

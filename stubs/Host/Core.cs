@@ -18,7 +18,7 @@ namespace Android.Util
 }
 namespace Android.OS
 {
-	public enum BuildVersionCodes { Lollipop = 21 }
+	public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21 }
 	public static class Build { public static class VERSION { public static BuildVersionCodes SdkInt => BuildVersionCodes.Lollipop; } }
 	public class Bundle : Java.Lang.Object { internal Dictionary<string, object> Values = new(); }
 }
