@@ -137,7 +137,7 @@ namespace GarroTra.Android
 
 				// The position includes the header, so GetItemAtPosition on the ListView returns
 				// the matching MenuItem.
-				string title = (((AdapterView)p0).GetItemAtPosition(position) as MenuItem).Tag;
+				string title = (p0.GetItemAtPosition(position) as MenuItem).Tag;
 				SwitchFragment (fragment, title);
 			}
 		}

@@ -23,8 +23,6 @@ namespace GarroTra.Android
 
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View view = base.OnCreateView (inflater, container, savedInstanceState);
-
 			View rootView = inflater.Inflate (Resource.Layout.HomeView, null);
 
 			localWebView = rootView.FindViewById<WebView> (Resource.Id.webView1);

@@ -24,8 +24,6 @@ namespace GarroTra.Android
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 
-			View view = base.OnCreateView (inflater, container, savedInstanceState);
-
 			View rootView = inflater.Inflate (Resource.Layout.LinksView, null);
 
 			WebView localWebView = rootView.FindViewById<WebView> (Resource.Id.webView_links);

@@ -33,7 +33,7 @@ namespace GarroTra.Android{
         protected void Initialize(){
             // Screen width is read once, at construction; e.g. 1080 px gives Math.Round(918.0) =
             // 918 px.
-            int     width                   = (int)Math.Round(Resources.DisplayMetrics.WidthPixels * (float)0.85 , 0);
+            int     width                   = (int)Math.Round(Resources.DisplayMetrics.WidthPixels * 0.85f , 0);
             localLayoutParams               = new FrameLayout.LayoutParams(width , FrameLayout.LayoutParams.MatchParent);
         }
 

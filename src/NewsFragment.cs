@@ -47,7 +47,6 @@ namespace GarroTra.Android
         /// <inheritdoc/>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View x = base.OnCreateView(inflater, container, savedInstanceState);
             view = inflater.Inflate(Resource.Layout.NewsView, null);
 
             progress = view.FindViewById<ProgressBar>(Resource.Id.ProgressBar);
@@ -138,11 +137,8 @@ namespace GarroTra.Android
 							Console.Out.WriteLine("Response contained empty body...");
 						}
 						else {
-							var serializedObject = JsonConvert.SerializeObject(content);
-							// The raw body is parsed as it is, escaped characters included; the
-							// serialized value above is overwritten.
-							serializedObject = content;
-							feeds = JsonConvert.DeserializeObject<List<Feed>>(serializedObject);
+							// The raw body is parsed as it is, escaped characters included.
+							feeds = JsonConvert.DeserializeObject<List<Feed>>(content);
 
 						}
 					}

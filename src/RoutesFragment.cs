@@ -48,7 +48,6 @@ namespace GarroTra.Android
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View View = base.OnCreateView (inflater, container, savedInstanceState);
 			View parent = inflater.Inflate (Resource.Layout.Routes_Layout, null);
 
 			// The drop-down lives in the activity's action bar, not in this layout, so it must be
@@ -58,7 +57,7 @@ namespace GarroTra.Android
 			text = parent.FindViewById<TextView> (Resource.Id.stage_text);
 			layout = parent.FindViewById<LinearLayout> (Resource.Id.segment_control_layout);
 			list = parent.FindViewById<ListView> (Resource.Id.routes_list);
-			segmentText = (SegmentedControl)parent.FindViewById (Resource.Id.segmentText);
+			segmentText = parent.FindViewById<SegmentedControl> (Resource.Id.segmentText);
 			segmentText.SetOnCheckedChangeListener (this);
 			list.Adapter = new ArrayAdapter (parent.Context, Resource.Layout.Array_Adapter, TourDeYorkshipViewModel.Instance.Routes.Keys.ToList ());
 			key = parent.FindViewById<Button> (Resource.Id.key);
@@ -259,10 +258,7 @@ namespace GarroTra.Android
 					foreach (var point in route.GPXWaypoints) {
 						MarkerOptions markerOverlay = new MarkerOptions ();
 
-						double latIndex = (double)point.Lat;
-						double lonIndex = (double)point.Lon;
-					
-						LatLng pos = new LatLng (latIndex, lonIndex);
+						LatLng pos = new LatLng (point.Lat, point.Lon);
 						markerOverlay.SetPosition (pos);
 
 						var marker = map.AddMarker (markerOverlay);
@@ -293,18 +289,16 @@ namespace GarroTra.Android
 						polylineOptions.Add (new LatLng (route.GPXTrack.GPXPointTrack [i].Lat, route.GPXTrack.GPXPointTrack [i].Lon));
 						builder.Include (new LatLng (route.GPXTrack.GPXPointTrack [i].Lat, route.GPXTrack.GPXPointTrack [i].Lon));
 					}
-					Polyline line = map.AddPolyline (polylineOptions);
+					map.AddPolyline (polylineOptions);
 
 					LatLngBounds bounds = builder.Build ();
 					var display = this.mapFrag.Activity.WindowManager.DefaultDisplay;
 					var smallestDisplaySize = new global::Android.Graphics.Point ();
 					display.GetSize (smallestDisplaySize);
 
-					// The value 12 is always overwritten by CalculateZoom.
-					float maxZoom = 12;
-					maxZoom = CalculateZoom (bounds, smallestDisplaySize.X, smallestDisplaySize.Y);
+					float zoom = CalculateZoom (bounds, smallestDisplaySize.X, smallestDisplaySize.Y);
 
-					CameraUpdate cu = CameraUpdateFactory.NewLatLngZoom (bounds.Center, maxZoom);
+					CameraUpdate cu = CameraUpdateFactory.NewLatLngZoom (bounds.Center, zoom);
 					map.MoveCamera (cu);				
 				}
 			}

@@ -20,7 +20,6 @@ namespace GarroTra.Android
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
-			View View = base.OnCreateView (inflater, container, savedInstanceState);
 			View parent = inflater.Inflate (Resource.Layout.Safety_Layout, null);
 
 			var browser = parent.FindViewById<WebView> (Resource.Id.safety_browser);
