@@ -80,14 +80,14 @@ namespace GarroTra.Android
 			}
 		}
 
-		public override View OnCreateView(LayoutInflater inflater, ViewGroup p1, Bundle p2)
+		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
 			return inflater.Inflate (Resource.Layout.List, null);
 		}
 
-		public override void OnActivityCreated(Bundle p0)
+		public override void OnActivityCreated(Bundle savedInstanceState)
 		{
-			base.OnActivityCreated (p0);
+			base.OnActivityCreated (savedInstanceState);
 			var adapter = new MenuAdapter(Activity);
 
 			adapter.Add(new MenuItem{Tag="Home", IconRes=Resource.Drawable.home});
@@ -96,15 +96,15 @@ namespace GarroTra.Android
 			adapter.Add(new MenuItem{Tag="News and Events", IconRes=Resource.Drawable.events});
 			adapter.Add(new MenuItem{Tag="Links", IconRes=Resource.Drawable.links});
 
-			var footer = Activity.LayoutInflater.Inflate(Resource.Layout.row_footer, null);
+			var header = Activity.LayoutInflater.Inflate(Resource.Layout.row_footer, null);
 			// The header takes position 0, so menu items run from 1 to 5 in the order they are
 			// added; the switch below depends on that order.
-			ListView.AddHeaderView (footer);
+			ListView.AddHeaderView (header);
 
 			ListAdapter = adapter;
 		}
 
-		public override void OnListItemClick (ListView p0, View p1, int position, long p3)
+		public override void OnListItemClick (ListView listView, View view, int position, long id)
 		{
 			// Tapping the header or the page already shown only closes the menu.
 			if (prevPosition == position || position == 0) {				
@@ -137,7 +137,7 @@ namespace GarroTra.Android
 
 				// The position includes the header, so GetItemAtPosition on the ListView returns
 				// the matching MenuItem.
-				string title = (p0.GetItemAtPosition(position) as MenuItem).Tag;
+				string title = (listView.GetItemAtPosition(position) as MenuItem).Tag;
 				SwitchFragment (fragment, title);
 			}
 		}
