@@ -36,8 +36,8 @@ namespace GarroTra.Android
 		private View layoutFull;
 		private View layoutSingle;
 
-		private string s_VideoUrlSummary;
-		private string s_VideoUrlFull;
+		private string videoUrlSummary;
+		private string videoUrlFull;
 
 		private BitmapDrawable bitmapVideo;
 
@@ -107,7 +107,7 @@ namespace GarroTra.Android
                     //Check if the video list contains this video.
                     if (helper.VideosUrl.ContainsKey(videoName))
                     {
-                        s_VideoUrlSummary = helper.VideosUrl[videoName];
+                        videoUrlSummary = helper.VideosUrl[videoName];
 
                         layoutSingle = FindViewById(Resource.Id.frameLayoutSingle);
 
@@ -173,7 +173,7 @@ namespace GarroTra.Android
                     //Check if the list of Videos has the summary video
                     if (helper.VideosUrl.ContainsKey(videoName))
                     {
-                        s_VideoUrlSummary = helper.VideosUrl[videoName];
+                        videoUrlSummary = helper.VideosUrl[videoName];
                         
                         layoutSummary = FindViewById(Resource.Id.frameLayoutLeft);
                         //Set video summary's layout
@@ -193,7 +193,7 @@ namespace GarroTra.Android
                     //Check if the list of Videos has the full video
 					if (helper.VideosFullUrl.ContainsKey(videoName + " full"))
                     {
-						s_VideoUrlFull = helper.VideosFullUrl[videoName + " full"];
+						videoUrlFull = helper.VideosFullUrl[videoName + " full"];
 
                         layoutFull = FindViewById(Resource.Id.frameLayoutRight);
                     
@@ -233,14 +233,14 @@ namespace GarroTra.Android
         private void FullVideoClick(object sender, EventArgs e)
         {
 			Intent intent = new Intent(this, typeof(VideoActivity));
-			intent.PutExtra ("link", s_VideoUrlFull);
+			intent.PutExtra ("link", videoUrlFull);
 			StartActivity(intent);
         }
 
 		private void SummaryVideoOpen(object sender, EventArgs e)
 		{
 			Intent intent = new Intent(this, typeof(VideoActivity));
-			intent.PutExtra ("link", s_VideoUrlSummary);
+			intent.PutExtra ("link", videoUrlSummary);
 			StartActivity(intent);
 		}
 

@@ -25,8 +25,8 @@ namespace GarroTra.Android
 		LinearLayout layout;
 		LinearLayout listlayout;
 		ListView list;
-		int pin_num;
 		int section_num;
+		int pin_num;
 		Route route;
 		SegmentedControl segmentText;
 		int currentRoute;
@@ -65,8 +65,8 @@ namespace GarroTra.Android
 			// ElementAt relies on the dictionary's enumeration order matching the order of the
 			// keys shown in the list. CurrentRoute must be below the count, and each entry needs
 			// at least one route.
-			List<Route> RouteAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (CurrentRoute);
-			route = RouteAtPosition [0];
+			List<Route> routesAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (CurrentRoute);
+			route = routesAtPosition [0];
 			text.Text = route.Name;
 
 			currentRoute = CurrentRoute;
@@ -147,13 +147,13 @@ namespace GarroTra.Android
 
 		private void StartDrawRoute() 
 		{
-			List<Route> RouteAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (currentRoute);
+			List<Route> routesAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (currentRoute);
 
-			route = RouteAtPosition [0];
+			route = routesAtPosition [0];
 
 			// Multi-variant entries reset to segment A, which fires OnCheckedChanged. DrawRoute
 			// below then draws variant 0 a second time.
-			if (RouteAtPosition.Count > 1) {
+			if (routesAtPosition.Count > 1) {
 				layout.Visibility = ViewStates.Visible;
 				segmentText.Check (Resource.Id.A);
 				text.Visibility = ViewStates.Gone;
@@ -250,8 +250,8 @@ namespace GarroTra.Android
 			LatLngBounds.Builder builder = new LatLngBounds.Builder ();
 			// Flyover pins and plain pins are numbered separately from 1, and these titles build
 			// the asset file names in MarkerClick.
-			pin_num = 0;
 			section_num = 0;
+			pin_num = 0;
 			if (map != null) {
 				if (mapFrag != null) {
 					map.Clear ();
@@ -267,17 +267,17 @@ namespace GarroTra.Android
 						// its CMT is not checked.
 						if (route.GPXWaypoints.Count == 1) {
 							marker.SetIcon (BitmapDescriptorFactory.FromResource (Resource.Drawable.pin_lightblue));
-							section_num = section_num + 1;
-							marker.Title = section_num.ToString ();
+							pin_num = pin_num + 1;
+							marker.Title = pin_num.ToString ();
 
 						} else if (point.CMT.Contains ("flyover")) {
 							marker.SetIcon (BitmapDescriptorFactory.FromResource (Resource.Drawable.pin_orange));
-							pin_num = pin_num + 1;
-							marker.Title = pin_num.ToString ();
-						} else {
-							marker.SetIcon (BitmapDescriptorFactory.FromResource (Resource.Drawable.pin_blue));
 							section_num = section_num + 1;
 							marker.Title = section_num.ToString ();
+						} else {
+							marker.SetIcon (BitmapDescriptorFactory.FromResource (Resource.Drawable.pin_blue));
+							pin_num = pin_num + 1;
+							marker.Title = pin_num.ToString ();
 						}
 					}
 					PolylineOptions polylineOptions = new PolylineOptions ();
@@ -293,10 +293,10 @@ namespace GarroTra.Android
 
 					LatLngBounds bounds = builder.Build ();
 					var display = this.mapFrag.Activity.WindowManager.DefaultDisplay;
-					var smallestDisplaySize = new global::Android.Graphics.Point ();
-					display.GetSize (smallestDisplaySize);
+					var displaySize = new global::Android.Graphics.Point ();
+					display.GetSize (displaySize);
 
-					float zoom = CalculateZoom (bounds, smallestDisplaySize.X, smallestDisplaySize.Y);
+					float zoom = CalculateZoom (bounds, displaySize.X, displaySize.Y);
 
 					CameraUpdate cu = CameraUpdateFactory.NewLatLngZoom (bounds.Center, zoom);
 					map.MoveCamera (cu);				
@@ -308,11 +308,11 @@ namespace GarroTra.Android
 		{			
 			// Only an entry with more than one variant switches the route. A segment beyond the
 			// list's count yields null, and then the route shown stays as it is.
-			List<Route> RouteAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (currentRoute);
+			List<Route> routesAtPosition = TourDeYorkshipViewModel.Instance.Routes.Values.ElementAt (currentRoute);
 
 			int position = 0;
 
-			if (RouteAtPosition.Count > 1) {
+			if (routesAtPosition.Count > 1) {
 				if (checkedId == Resource.Id.A) {
 					position = 0;
 				} else if (checkedId == Resource.Id.B) {						
@@ -321,7 +321,7 @@ namespace GarroTra.Android
 					position = 2;
 				}	
 
-				Route segmentRoute = RouteAtPosition.ElementAtOrDefault (position);					
+				Route segmentRoute = routesAtPosition.ElementAtOrDefault (position);					
 
 				if (segmentRoute != null) {					
 					route = segmentRoute;
