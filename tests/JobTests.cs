@@ -48,7 +48,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J1_SplashShowsItsPictureThenWelcomeAndLeavesNoHistory()
+		public void SplashShowsItsPictureThenWelcomeAndLeavesNoHistory()
 		{
 			Assert.Contains("splash_image splashImage.png 1/2", phone.Launch());
 			Assert.StartsWith("WelcomeActivity", Until(s => s.StartsWith("WelcomeActivity")));
@@ -56,7 +56,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J2_WelcomeLoadsTheRoutesAndOpensTheMainScreen()
+		public void WelcomeLoadsTheRoutesAndOpensTheMainScreen()
 		{
 			var before = TourDeYorkshipViewModel.Instance.Routes;
 			phone.Launch();
@@ -89,7 +89,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J3_MenuSwitchesThePageAndTheTitle()
+		public void MenuSwitchesThePageAndTheTitle()
 		{
 			Home();
 			var menu = phone.Run("tap ActionBar_HomeView");
@@ -125,7 +125,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J4_StageButtonOpensTheRoutesAtThatEntry()
+		public void StageButtonOpensTheRoutesAtThatEntry()
 		{
 			Home();
 			var routes = phone.Run("link 2");
@@ -134,7 +134,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J5_RoadSafetyShowsItsPage()
+		public void RoadSafetyShowsItsPage()
 		{
 			Home();
 			var safety = Menu(2);
@@ -143,7 +143,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J10_LinksOpenTheInAppBrowser()
+		public void LinksOpenTheInAppBrowser()
 		{
 			Home();
 			Menu(5);
@@ -153,7 +153,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J11_BrowserFollowsLinksInPlaceAndCloses()
+		public void BrowserFollowsLinksInPlaceAndCloses()
 		{
 			Home();
 			Menu(5);
@@ -165,7 +165,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J6_RoutesDrawsTheChosenEntryOnTheMap()
+		public void RoutesDrawsTheChosenEntryOnTheMap()
 		{
 			Home();
 			var stage1 = phone.Run("link 0");
@@ -231,7 +231,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J7_MarkerOpensThePinPage()
+		public void MarkerOpensThePinPage()
 		{
 			Home();
 			phone.Run("link 0");
@@ -273,7 +273,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J8_PictureOpensTheVideoUntilDoneOrItsEnd()
+		public void PictureOpensTheVideoUntilDoneOrItsEnd()
 		{
 			Home();
 			phone.Run("link 0");
@@ -287,7 +287,7 @@ namespace GarroTra.Tests
 		}
 
 		[Fact]
-		public void J9_NewsListsTheFeedAndOpensAnItem()
+		public void NewsListsTheFeedAndOpensAnItem()
 		{
 			var feed = Feed();
 			Home();
