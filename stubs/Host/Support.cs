@@ -165,7 +165,6 @@ namespace Android.Gms.Maps.Model
 		public PolylineOptions InvokeWidth(float width) => this;
 		public PolylineOptions Add(params LatLng[] points) { Points.AddRange(points); return this; }
 	}
-	public class Polyline(PolylineOptions options) : Java.Lang.Object { public override string ToString() => $"polyline {options.Points.Count} points"; }
 }
 namespace Android.Gms.Maps
 {
@@ -175,7 +174,7 @@ namespace Android.Gms.Maps
 	public class GoogleMap : Java.Lang.Object
 	{
 		readonly List<Marker> markers = new();
-		readonly List<Polyline> lines = new();
+		readonly List<PolylineOptions> lines = new();
 		CameraUpdate camera;
 		public bool MyLocationEnabled { get; set; }
 		public UiSettings UiSettings { get; } = new();
@@ -183,10 +182,10 @@ namespace Android.Gms.Maps
 		public class MarkerClickEventArgs(Marker marker) : EventArgs { public Marker Marker => marker; }
 		public void Clear() { markers.Clear(); lines.Clear(); }
 		public Marker AddMarker(MarkerOptions options) { markers.Add(new(options.Position)); return markers[^1]; }
-		public Polyline AddPolyline(PolylineOptions options) { lines.Add(new(options)); return lines[^1]; }
+		public void AddPolyline(PolylineOptions options) => lines.Add(options);
 		public void MoveCamera(CameraUpdate update) => camera = update;
 		internal void Tap(int n) => MarkerClick?.Invoke(this, new(markers[n]));
-		public override string ToString() => string.Join("\n", markers.Select((m, i) => $"marker {i} {m}").Concat(lines.Select(l => l.ToString())).Append(camera?.ToString()));
+		public override string ToString() => string.Join("\n", markers.Select((m, i) => $"marker {i} {m}").Concat(lines.Select(l => $"polyline {l.Points.Count} points")).Append(camera?.ToString()));
 	}
 	public class SupportMapFragment : Fragment
 	{
